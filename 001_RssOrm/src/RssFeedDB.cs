@@ -15,7 +15,7 @@ namespace RssOrm
         SqlConnection connection;
         SqlCommand command;
         SqlDataReader reader;
-        string connectionString = @"Data Source=dbhost.example\SQLEXPRESS;Initial Catalog=RssDB;Integrated Security=True";
+        string connectionString = Environment.GetEnvironmentVariable("RSSORM_CONNECTION") ?? @"Data Source=dbhost.example\SQLEXPRESS;Initial Catalog=RssDB;Integrated Security=True";
 
         /// <summary>
         /// The command is bound to the connection once here. Select binds it again before each

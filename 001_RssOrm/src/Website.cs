@@ -9,11 +9,13 @@ namespace RssOrm
         private string name;
         private string logoLink;
         private string link;
+        private RssFeeds rssFeeds;
 
         public int WebsiteID { get => websiteID; set => websiteID = value; }
         public string Name { get => name; set => name = value; }
         public string LogoLink { get => logoLink; set => logoLink = value; }
         public string Link { get => link; set => link = value; }
+        public RssFeeds RssFeeds { get => rssFeeds; set => rssFeeds = value; }
 
     }
     public class Websites : List<Website>

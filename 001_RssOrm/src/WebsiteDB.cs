@@ -14,7 +14,7 @@ namespace RssOrm
         SqlConnection connection;
         SqlCommand command;
         SqlDataReader reader;
-        string connectionString = @"Data Source=dbhost.example\SQLEXPRESS;Initial Catalog=RssDB;Integrated Security=True";
+        string connectionString = Environment.GetEnvironmentVariable("RSSORM_CONNECTION") ?? @"Data Source=dbhost.example\SQLEXPRESS;Initial Catalog=RssDB;Integrated Security=True";
 
         public WebsiteDB()  // constructor
         {

@@ -46,10 +46,9 @@ namespace Test
         {
             WebsiteDB wDB = new WebsiteDB();
             Websites ws = wDB.SelectAll();
-            // Sorting returns a collection that replaces the one loaded, so the list is printed in
-            // name order.
-            ws = ws.OrderByName();
-            foreach (Website w in ws)
+            // Sorting returns a new list, so the list is printed in name order.
+            var sorted = ws.OrderByName();
+            foreach (Website w in sorted)
             {
                 Console.WriteLine(w.Name);
             }

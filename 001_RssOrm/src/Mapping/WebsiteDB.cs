@@ -16,7 +16,7 @@ namespace RssOrm.Mapping
         SqlCommand command;
         SqlDataReader reader;
 
-        private string connectionString = @"Data Source=dbserver.example\SQLEXPRESS;Initial Catalog=RssFeedDB;Integrated Security=True";
+        private string connectionString = Environment.GetEnvironmentVariable("RSSORM_CONNECTION") ?? @"Data Source=dbserver.example\SQLEXPRESS;Initial Catalog=RssFeedDB;Integrated Security=True";
 
         public WebsiteDB()
         {
