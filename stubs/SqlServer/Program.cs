@@ -78,9 +78,9 @@ namespace SqlServer
                         }
                     }
                 }
-                catch (Exception e) when (e is IOException || e is EndOfStreamException)
+                catch (Exception)
                 {
-                    // The client closed the connection.
+                    // The client closed the connection, or sent what the stand-in does not read.
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace SqlServer
 
         /// <summary>
         /// Runs one batch on the database and returns the reply: the rows, if any, and the count in
-        /// the last DONE; or the SQLite error as an ERROR token.
+        /// the last DONE; or the error as an ERROR token.
         /// </summary>
         byte[] Execute(string sql, List<(string, object)> parameters)
         {
@@ -259,7 +259,7 @@ namespace SqlServer
                     Console.WriteLine("{0}  -- {1} row(s)", sql.Trim(), count);
                     WriteDone(writer, 0x10, count);
                 }
-                catch (SqliteException e)
+                catch (Exception e)
                 {
                     Console.WriteLine("{0}  -- error: {1}", sql.Trim(), e.Message);
                     reply.SetLength(0);
