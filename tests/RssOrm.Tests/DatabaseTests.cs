@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -130,7 +129,7 @@ namespace RssOrm.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Environment.SetEnvironmentVariable("RSSORM_CONNECTION", $"Data Source=127.0.0.1,{port};User ID=sa;Password=x;Connect Timeout=2");
+            StandIn.PointAt(port);
 
             Assert.Null(new WebsiteDB().SelectAll());
             Assert.Null(new RssFeedDB().SelectAll());

@@ -15,7 +15,11 @@ namespace RssOrm.Tests
 
         public static void Connect(params string[] scripts)
         {
-            int port = SqlServer.Program.Start(0, scripts.Select(s => Path.Combine(AppContext.BaseDirectory, "sql", s)).ToArray());
+            PointAt(SqlServer.Program.Start(0, scripts.Select(s => Path.Combine(AppContext.BaseDirectory, "sql", s)).ToArray()));
+        }
+
+        public static void PointAt(int port)
+        {
             Environment.SetEnvironmentVariable("RSSORM_CONNECTION", $"Data Source=127.0.0.1,{port};User ID=sa;Password=x;Connect Timeout=2");
         }
     }
