@@ -36,8 +36,7 @@ namespace RssOrm
         public RssFeeds SelectAll()
         {
             command.CommandText = "SELECT * FROM RssFeed";
-            RssFeeds result = Select();
-            return result;
+            return Select();
         }
 
         /// <summary>
@@ -51,9 +50,8 @@ namespace RssOrm
             command.Parameters.Clear();
             // A null title is sent as an empty string, so it matches only rows whose Title is
             // empty, never rows where Title is NULL.
-            command.Parameters.AddWithValue("@Title", (object)title ?? string.Empty);
-            var result = Select();
-            return result;
+            command.Parameters.AddWithValue("@Title", title ?? string.Empty);
+            return Select();
         }
 
         /// <summary>
@@ -66,7 +64,7 @@ namespace RssOrm
             command.CommandText = "SELECT * FROM RssFeed WHERE RssFeedID = @RssFeedID";
             command.Parameters.Clear();
             // The id is passed as a string parameter and compared to RssFeedID by the database.
-            command.Parameters.AddWithValue("@RssFeedID", (object)id ?? string.Empty);
+            command.Parameters.AddWithValue("@RssFeedID", id ?? string.Empty);
             var result = Select();
             // Returns null when the query fails, finds nothing, or finds more than one row; only
             // exactly one match yields a feed.
@@ -184,9 +182,9 @@ namespace RssOrm
             command.Parameters.Clear();
             // Null text fields are stored as empty strings, while a null CategoryID is stored as
             // SQL NULL.
-            command.Parameters.AddWithValue("@Title", (object)rssfeed.Title ?? string.Empty);
-            command.Parameters.AddWithValue("@Link", (object)rssfeed.Link ?? string.Empty);
-            command.Parameters.AddWithValue("@Description", (object)rssfeed.Description ?? string.Empty);
+            command.Parameters.AddWithValue("@Title", rssfeed.Title ?? string.Empty);
+            command.Parameters.AddWithValue("@Link", rssfeed.Link ?? string.Empty);
+            command.Parameters.AddWithValue("@Description", rssfeed.Description ?? string.Empty);
             command.Parameters.AddWithValue("@WebsiteID", rssfeed.WebsiteID);
             command.Parameters.AddWithValue("@CategoryID", (object)rssfeed.CategoryID ?? DBNull.Value);
             // Returns the affected row count, 1 for a normal insert and 0 if the command throws.
@@ -203,9 +201,9 @@ namespace RssOrm
             StringBuilder query = new StringBuilder();
             query.Append("UPDATE RssFeed SET Title=@Title, Link=@Link, Description =@Description, WebsiteID=@WebsiteID, CategoryID =@CategoryID  WHERE RssFeedID = @RssFeedID");
             command.Parameters.Clear();
-            command.Parameters.AddWithValue("@Title", (object)rssfeed.Title ?? string.Empty);
-            command.Parameters.AddWithValue("@Link", (object)rssfeed.Link ?? string.Empty);
-            command.Parameters.AddWithValue("@Description", (object)rssfeed.Description ?? string.Empty);
+            command.Parameters.AddWithValue("@Title", rssfeed.Title ?? string.Empty);
+            command.Parameters.AddWithValue("@Link", rssfeed.Link ?? string.Empty);
+            command.Parameters.AddWithValue("@Description", rssfeed.Description ?? string.Empty);
             command.Parameters.AddWithValue("@WebsiteID", rssfeed.WebsiteID);
             command.Parameters.AddWithValue("@CategoryID", (object)rssfeed.CategoryID ?? DBNull.Value);
             // Only the row whose RssFeedID matches is changed. An id with no row gives 0.

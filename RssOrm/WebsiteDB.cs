@@ -31,8 +31,7 @@ namespace RssOrm
         public Websites SelectAll()
         {
             command.CommandText = "SELECT * FROM Website";
-            Websites result = Select();
-            return result;
+            return Select();
         }
 
         /// <summary>
@@ -45,9 +44,8 @@ namespace RssOrm
             command.CommandText = "SELECT * FROM Website WHERE Name = @Name";
             command.Parameters.Clear();
             // A null name is sent as an empty string, so it matches only empty names.
-            command.Parameters.AddWithValue("@Name", (object)name ?? string.Empty);
-            var result = Select();
-            return result;
+            command.Parameters.AddWithValue("@Name", name ?? string.Empty);
+            return Select();
         }
 
         /// <summary>
@@ -157,9 +155,9 @@ namespace RssOrm
             query.Append("INSERT INTO Website (Name, LogoLink, Link) VALUES (@Name, @LogoLink, @Link) ");
             command.Parameters.Clear();
             // Null fields are stored as empty strings, never as SQL NULL.
-            command.Parameters.AddWithValue("@Name", (object)website.Name ?? string.Empty);
-            command.Parameters.AddWithValue("@LogoLink", (object)website.LogoLink ?? string.Empty);
-            command.Parameters.AddWithValue("@Link", (object)website.Link ?? string.Empty);
+            command.Parameters.AddWithValue("@Name", website.Name ?? string.Empty);
+            command.Parameters.AddWithValue("@LogoLink", website.LogoLink ?? string.Empty);
+            command.Parameters.AddWithValue("@Link", website.Link ?? string.Empty);
             return SaveChanges(query.ToString());
         }
 
@@ -173,9 +171,9 @@ namespace RssOrm
             StringBuilder query = new StringBuilder();
             query.Append("UPDATE Website SET Name=@Name, LogoLink=@LogoLink, Link =@Link WHERE WebsiteID = @WebsiteID");
             command.Parameters.Clear();
-            command.Parameters.AddWithValue("@Name", (object)website.Name ?? string.Empty);
-            command.Parameters.AddWithValue("@LogoLink", (object)website.LogoLink ?? string.Empty);
-            command.Parameters.AddWithValue("@Link", (object)website.Link ?? string.Empty);
+            command.Parameters.AddWithValue("@Name", website.Name ?? string.Empty);
+            command.Parameters.AddWithValue("@LogoLink", website.LogoLink ?? string.Empty);
+            command.Parameters.AddWithValue("@Link", website.Link ?? string.Empty);
             // Only the row whose WebsiteID matches is updated; 0 rows are reported when none
             // matches.
             command.Parameters.AddWithValue("@WebsiteID", website.WebsiteID);

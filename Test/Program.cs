@@ -47,8 +47,7 @@ namespace Test
             WebsiteDB wDB = new WebsiteDB();
             Websites ws = wDB.SelectAll();
             // Sorting returns a new list, so the list is printed in name order.
-            var sorted = ws.OrderByName();
-            foreach (Website w in sorted)
+            foreach (Website w in ws.OrderByName())
             {
                 Console.WriteLine(w.Name);
             }
