@@ -63,7 +63,7 @@ namespace RssOrm.Mapping
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 
                 
@@ -112,7 +112,7 @@ namespace RssOrm.Mapping
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 
                 
@@ -155,7 +155,7 @@ namespace RssOrm.Mapping
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 
 
